@@ -31,7 +31,6 @@ public class SwitchTests : IDisposable
 	}
 
 	string Snapshot() => string.Join("\n", new[] { "models", "data", "text" }
-		.Where(d => Directory.Exists(Path.Combine(game, d)))
 		.SelectMany(d => Directory.GetFiles(Path.Combine(game, d))).Order()
 		.Select(f => Path.GetRelativePath(game, f) + "=" + File.ReadAllText(f)));
 
