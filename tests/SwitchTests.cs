@@ -53,7 +53,7 @@ public class SwitchTests : IDisposable
 	{
 		if (language != null)
 			Call("bash", $"\"{Root}/stubs/game-selector.sh\" american {language}", home);
-		string bin = Path.Combine(Root, exe == "Auto-Mod" ? "001_Umbenennen2" : "002_Umbenennen2", "bin", Configuration, "net48");
+		string bin = Path.Combine(Root, exe, "bin", Configuration, "net48");
 		foreach (string file in Directory.GetFiles(bin))
 			File.Copy(file, Path.Combine(game, Path.GetFileName(file)));
 		var info = new ProcessStartInfo("mono", $"\"{Path.Combine(game, exe + ".exe")}\"") { WorkingDirectory = game };
