@@ -225,7 +225,7 @@ public class Form1 : System.Windows.Forms.Form
 				else
 				{
 					//Schauen welche Mod-Dateien genau fehlen und ausgeben.
-					string f = "";
+					string missingFiles = "";
 					// Decodes the bitmask from the highest bit down; each bit must be tested and
 					// subtracted in descending order, or a larger remaining value would mask the
 					// state of a lower file.
@@ -234,80 +234,80 @@ public class Form1 : System.Windows.Forms.Form
 						FileMoveCommand -= 2048;
 					}
 					else
-						f += "\r\ncarmods.dat";
+						missingFiles += "\r\ncarmods.dat";
 					if (FileMoveCommand >= 1024)
 					{
 						FileMoveCommand -= 1024;
 					}
 					else
-						f += "\r\ncarcols.dat";
+						missingFiles += "\r\ncarcols.dat";
 					if (FileMoveCommand >= 512)
 					{
 						FileMoveCommand -= 512;
 					}
 					else
-						f += "\r\n" + gxtFile + ".gxt";
+						missingFiles += "\r\n" + gxtFile + ".gxt";
 					if (FileMoveCommand >= 256)
 					{
 						FileMoveCommand -= 256;
 					}
 					else
-						f += "\r\nhandling.cfg";
+						missingFiles += "\r\nhandling.cfg";
 					if (FileMoveCommand >= 128)
 					{
 						FileMoveCommand -= 128;
 					}
 					else
-						f += "\r\nvehicles.ide";
+						missingFiles += "\r\nvehicles.ide";
 					if (FileMoveCommand >= 64)
 					{
 						FileMoveCommand -= 64;
 					}
 					else
-						f += "\r\ngta3.img";
+						missingFiles += "\r\ngta3.img";
 					if (FileMoveCommand >= 32)
 					{
 						FileMoveCommand -= 32;
 					}
 					else
-						f += "\r\ncarmods-mod.dat";
+						missingFiles += "\r\ncarmods-mod.dat";
 					if (FileMoveCommand >= 16)
 					{
 						FileMoveCommand -= 16;
 					}
 					else
-						f += "\r\ncarcols-mod.dat";
+						missingFiles += "\r\ncarcols-mod.dat";
 					if (FileMoveCommand >= 8)
 					{
 						FileMoveCommand -= 8;
 					}
 					else
-						f += "\r\n" + gxtFile + "-mod.gxt";
+						missingFiles += "\r\n" + gxtFile + "-mod.gxt";
 					if (FileMoveCommand >= 4)
 					{
 						FileMoveCommand -= 4;
 					}
 					else
-						f += "\r\nhandling-mod.cfg";
+						missingFiles += "\r\nhandling-mod.cfg";
 					if (FileMoveCommand >= 2)
 					{
 						FileMoveCommand -= 2;
 					}
 					else
-						f += "\r\nvehicles-mod.ide";
+						missingFiles += "\r\nvehicles-mod.ide";
 					if (FileMoveCommand >= 1)
 					{
 						FileMoveCommand -= 1;
 					}
 					else
-						f += "\r\ngta3-mod.img";
+						missingFiles += "\r\ngta3-mod.img";
 					
 					if (this.language == "deutsch")
-						System.Windows.Forms.MessageBox.Show("Gemoddetes Spiel konnte nicht ausgewählt werden. Folgende Dateien fehlen:\r\n" + f
+						System.Windows.Forms.MessageBox.Show("Gemoddetes Spiel konnte nicht ausgewählt werden. Folgende Dateien fehlen:\r\n" + missingFiles
 							+"\r\n\nBitte überprüfen Sie die Dateinamen.", "Dateien nicht gefunden",
 							System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
 					else
-						System.Windows.Forms.MessageBox.Show("Modified Game wasn't able to be selected. The following files are missing:\r\n" + f
+						System.Windows.Forms.MessageBox.Show("Modified Game wasn't able to be selected. The following files are missing:\r\n" + missingFiles
 							+"\r\n\nPlease check the filenames.", "Files not found",
 							System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
 				}
