@@ -142,36 +142,36 @@ namespace Umbenennen_2
 					// Bit mask of the files found, one bit per file: backups use bits 1 to 32 and
 					// normal files use bits 64 to 2048. For example, if only carmods-original.dat
 					// is missing, the value is 4095 - 32 = 4063.
-					int errorValue = 0;
+					int foundFiles = 0;
 					if(File.Exists(gtaNormalBackupFile))
-						errorValue += 1;
+						foundFiles += 1;
 					if(File.Exists(vehiclesNormalBackupFile))
-						errorValue += 2;
+						foundFiles += 2;
 					if(File.Exists(handlingNormalBackupFile))
-						errorValue += 4;
+						foundFiles += 4;
 					if(File.Exists(languageNormalBackupFile))
-						errorValue += 8;
+						foundFiles += 8;
 					if(File.Exists(carcolsNormalBackupFile))
-						errorValue += 16;
+						foundFiles += 16;
 					if(File.Exists(carmodsNormalBackupFile))
-						errorValue += 32;
+						foundFiles += 32;
 					
 					if(File.Exists(gtaNormalFile))
-						errorValue += 64;
+						foundFiles += 64;
 					if(File.Exists(vehiclesNormalFile))
-						errorValue += 128;
+						foundFiles += 128;
 					if(File.Exists(handlingNormalFile))
-						errorValue += 256;
+						foundFiles += 256;
 					if(File.Exists(languageNormalFile))
-						errorValue += 512;
+						foundFiles += 512;
 					if(File.Exists(carcolsNormalFile))
-						errorValue += 1024;
+						foundFiles += 1024;
 					if(File.Exists(carmodsNormalFile))
-						errorValue += 2048;
+						foundFiles += 2048;
 					
 					// 4095 is all twelve bits set, meaning every backup and every normal file
 					// exists.
-					if(errorValue==4095){
+					if(foundFiles==4095){
 						try{
 							// Within each pair, the current file must be moved aside to its -mod
 							// name before the backup takes its name. File.Move throws if the
@@ -212,66 +212,66 @@ namespace Umbenennen_2
 						// The bits are tested from highest to lowest, so each comparison sees only
 						// the bits below it. Reordering these checks would misreport which files
 						// are missing.
-						if(errorValue >= 2048){
-							errorValue -= 2048;
+						if(foundFiles >= 2048){
+							foundFiles -= 2048;
 						}else{
 							missingFiles += "\r\ncarmods.dat";
 						}
-						if(errorValue >= 1024){
-							errorValue -= 1024;
+						if(foundFiles >= 1024){
+							foundFiles -= 1024;
 						}else{
 							missingFiles += "\r\ncarcols.dat";
 						}
-						if(errorValue >= 512){
-							errorValue -= 512;
+						if(foundFiles >= 512){
+							foundFiles -= 512;
 						}else{
 							// The language file is named from the registry value, so the message
 							// shows the user's chosen GXT name, not a fixed one.
 							missingFiles += "\r\n"+language_file_name+".gxt";
 						}
-						if(errorValue >= 256){
-							errorValue -= 256;
+						if(foundFiles >= 256){
+							foundFiles -= 256;
 						}else{
 							missingFiles += "\r\nhandling.cfg";
 						}
-						if(errorValue >= 128){
-							errorValue -= 128;
+						if(foundFiles >= 128){
+							foundFiles -= 128;
 						}else{
 							missingFiles += "\r\nvehicles.ide";
 						}
-						if(errorValue >= 64){
-							errorValue -= 64;
+						if(foundFiles >= 64){
+							foundFiles -= 64;
 						}else{
 							missingFiles += "\r\ngta3.img";
 						}
 						
-						if(errorValue >= 32){
-							errorValue -= 32;
+						if(foundFiles >= 32){
+							foundFiles -= 32;
 						}else{
 							missingFiles += "\r\ncarmods-original.dat";
 						}
-						if(errorValue >= 16){
-							errorValue -= 16;
+						if(foundFiles >= 16){
+							foundFiles -= 16;
 						}else{
 							missingFiles += "\r\ncarcols-original.dat";
 						}
-						if(errorValue >= 8){
-							errorValue -= 8;
+						if(foundFiles >= 8){
+							foundFiles -= 8;
 						}else{
 							missingFiles += "\r\n"+language_file_name+"-original.gxt";
 						}
-						if(errorValue >= 4){
-							errorValue -= 4;
+						if(foundFiles >= 4){
+							foundFiles -= 4;
 						}else{
 							missingFiles += "\r\nhandling-original.cfg";
 						}
-						if(errorValue >= 2){
-							errorValue -= 2;
+						if(foundFiles >= 2){
+							foundFiles -= 2;
 						}else{
 							missingFiles += "\r\nvehicles-original.ide";
 						}
-						if(errorValue >= 1){
-							errorValue -= 1;
+						if(foundFiles >= 1){
+							foundFiles -= 1;
 						}else{
 							missingFiles += "\r\ngta3-original.img";
 						}
